@@ -71,7 +71,7 @@ public class BattleData
         Color.FromArgb(0xB7, 69, 144, 255),
         
         Color.FromArgb(0xBA, 255, 66, 235),
-        Color.FromArgb(0xB5, 255, 83, 135),
+        Color.FromArgb(0xB5, 255, 83, 235),
         
         Color.FromArgb(255, 156, 156, 156),
         
@@ -227,6 +227,8 @@ public class BattleData
         /// </summary>
         public void SetUnitId(int[] decks)
         {
+            // In ClanBattle the opponents are read from ArenaUnitCtrls, which the base method fills.
+            if (BattleDataProcessor.Instance.PartyType == ePartyType.ClanBattle) { base.SetUnitId(decks); return; }
             UnitCtrls.Clear();
             for (var i = 0; i < decks.Length; i++)
             {

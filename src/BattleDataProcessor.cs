@@ -1,5 +1,4 @@
 using DearImGuiInjection;
-using DearImGuiInjection.Models;
 using Elements.Battle;
 using Elements.Data;
 using PrincessStudioDefinition.Config;
@@ -9,7 +8,6 @@ using PrincessStudioDefinition.Models.Db;
 using PrincessStudioDefinition.Utility;
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
-using static Elements.Battle.StateBase;
 using static PrincessStudioDefinition.BattleData;
 
 namespace PrincessStudioDefinition

@@ -1,5 +1,5 @@
 using PrincessStudioDefinition.Models.Battle;
-using PrincessStudioDefinition.Models.Battle.UnitCtrl;
+using static PrincessStudioDefinition.Models.Battle.UnitCtrl;
 using PrincessStudioDefinition.Models.Overlay.Enum;
 using System.Collections.Generic;
 using System.Linq;

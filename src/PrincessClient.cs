@@ -2,7 +2,7 @@ using PrincessStudioDefinition.Controllers;
 using PrincessStudioDefinition.Models;
 using PrincessStudioDefinition.Config;
 using PrincessStudioDefinition.Models.Battle;
-using PrincessStudioDefinition.Models.Battle.UnitCtrl;
+using static PrincessStudioDefinition.Models.Battle.UnitCtrl;
 
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using PrincessStudioDefinition.Models.Battle;
-using PrincessStudioDefinition.Models.Battle.UnitCtrl;
+using static PrincessStudioDefinition.Models.Battle.UnitCtrl;
 using static System.Net.Mime.MediaTypeNames;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using PrincessStudioDefinition.MasterDb;
-using Elements.IO.Network.Master;
-using Elements.IO.Network.Handler;
 using PrincessStudioDefinition.Utility;
 
 namespace PrincessStudioDefinition.Models.Battle

@@ -45,7 +45,7 @@ namespace PrincessStudioDefinition.Models.Battle
         public void ShowDetail()
         {
             var num = (float)(EndLogicalFrameCount - StartLogicalFrameCount) / 60f;
-            throw new NotImplementedException($"Method ShowDetail is not implemented. num: {num}");
+            Log.Message($"{GetDescription()} {num}s");
         }
     }
 }
