@@ -62,11 +62,11 @@ foreach (var panel in new BattleStatusBase[] { BuffBattleStatusX.Instance, BuffB
     foreach (var kind in panel.EnabledBuffs.Keys.ToList()) panel.EnabledBuffs[kind] = true;
 
 BattleLogData Entry(eBattleLogType type, int frame, int target, int source = 0, int kind = 0, int action = 0,
-    long value1 = 0, long current = 0, int targetSide = 1, int part = 0) => new()
+    long value1 = 0, long current = 0, int targetSide = 1, int value3 = 0, int duration = 0) => new()
 {
     battle_log_type = (int)type, frame = frame, target_unit_id = target, target_is_own_unit = targetSide,
     source_unit_id = source, source_is_own_unit = 1, type = kind, action_id = action, value1 = value1, current_value = current,
-    value3 = part, duration = part,
+    value3 = value3, duration = duration,
 };
 battle.OnReceiveLog(Entry(eBattleLogType.Damage, 0, 100101, current: 8000), 0);
 battle.OnReceiveLog(Entry(eBattleLogType.Damage, 0, boss, current: 6000000, targetSide: 200), 0);
@@ -79,9 +79,9 @@ battle.OnReceiveLog(Entry(eBattleLogType.ChangeSkillState, 300, 100101, 100101, 
 battle.AppendExecAction(100101, 1001001, new UnitActionExecData { ActionID = 100100101, ExecLogicalFrame = 320,
     ExecRenderFrameCount = 320, TargetNames = { "飞龙" } });
 battle.OnReceiveDamage(boss, 100101, new PlayerDamageData(320, 320, 20000, true, 0.3f, 2f, 100100101), 100100101, 320, true, false);
-battle.OnReceiveLog(Entry(eBattleLogType.Damage, 320, boss, 100101, kind: 11, action: 100100101, value1: 20000, current: 5980000, targetSide: 200, part: -1), 320);
+battle.OnReceiveLog(Entry(eBattleLogType.Damage, 320, boss, 100101, kind: 11, action: 100100101, value1: 20000, current: 5980000, targetSide: 200, duration: -1), 320);
 battle.OnBuff(boss, 100101, -1, true, -300, Kind.DEF, 7, 330);
-battle.OnReceiveLog(Entry(eBattleLogType.BufDebuf, 330, boss, 100101, kind: 1002, action: 100100101, value1: -300, current: 700, targetSide: 200, part: -1), 330);
+battle.OnReceiveLog(Entry(eBattleLogType.BufDebuf, 330, boss, 100101, kind: 1002, action: 100100101, value1: -300, current: 700, targetSide: 200, value3: -1), 330);
 battle.OnAbnormalStateChange(100201, new UnitAbnormalStateChangeData { Enable = true, CurrentAbnormalState = Elements.Battle.Core.eAbnormalState.HASTE }, 340, 340, false, false);
 battle.OnUnitHPChange(100201, false, 7000, 350);
 battle.OnBossDEFChange(700, 500, 360, true);

@@ -7,7 +7,7 @@ namespace PrincessStudioDefinition.Models.Db;
 /// </summary>
 public class masterContextCache : MasterDataContext
 {
-    public static masterContext Instance { get; set; }
+    public static new masterContext Instance { get; set; }
 
     private readonly Dictionary<Type, Array> _tables = new();
 
