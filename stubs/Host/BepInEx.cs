@@ -44,29 +44,33 @@ namespace BepInEx.Configuration
     public class ConfigFile
     {
         private readonly string _path;
+        private readonly List<string> _lines;
 
-        public ConfigFile(string path) => _path = path;
+        public ConfigFile(string path)
+        {
+            _path = path;
+            _lines = File.Exists(path) ? File.ReadAllLines(path).ToList() : new List<string>();
+        }
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
-            var lines = File.Exists(_path) ? File.ReadAllLines(_path).ToList() : new List<string>();
             var current = "";
-            foreach (var line in lines.Select(l => l.Trim()))
+            foreach (var line in _lines.Select(l => l.Trim()))
             {
                 if (line.StartsWith('[') && line.EndsWith(']')) current = line[1..^1];
                 else if (current == section && line.Split('=', 2) is [var k, var v] && k.Trim() == key)
                     return new ConfigEntry<T>((T)TomlTypeConverter.FromText(v.Trim(), typeof(T)));
             }
-            var at = lines.FindIndex(l => l.Trim() == $"[{section}]");
+            var at = _lines.FindIndex(l => l.Trim() == $"[{section}]");
             var entry = new[] { $"## {description}", $"{key} = {TomlTypeConverter.ToText(defaultValue, typeof(T))}" };
-            if (at < 0) lines.AddRange(new[] { "", $"[{section}]" }.Concat(entry));
+            if (at < 0) _lines.AddRange(new[] { "", $"[{section}]" }.Concat(entry));
             else
             {
-                var end = lines.FindIndex(at + 1, l => l.Trim().StartsWith('['));
-                lines.InsertRange(end < 0 ? lines.Count : end - 1, entry);
+                var end = _lines.FindIndex(at + 1, l => l.Trim().StartsWith('['));
+                _lines.InsertRange(end < 0 ? _lines.Count : end - 1, entry);
             }
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_path)));
-            File.WriteAllLines(_path, lines);
+            File.WriteAllLines(_path, _lines);
             return new ConfigEntry<T>(defaultValue);
         }
     }
