@@ -309,8 +309,8 @@ public class BattleData
             }
             else
             {
-                if (ArenaUnitCtrls.ContainsKey(unit))
-                    ArenaUnitCtrls[unit].RemoveBuff(hashcode);
+                if (ArenaUnitCtrls.ContainsKey(unit - 500000))
+                    ArenaUnitCtrls[unit - 500000].RemoveBuff(hashcode);
             }
         }
 

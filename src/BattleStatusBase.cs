@@ -31,13 +31,13 @@ namespace PrincessStudioDefinition
         }
         public void Update(int logicalFrameCount)
         {
-            // Only the Y buff window with a party type other than 2 refreshes UnitCtrls. Every
-            // other combination refreshes ArenaUnitCtrls.
-            if (PsImGuiWindows == PsImGuiWindows.BuffBattleStatusY && BattleDataProcessor.Instance.PartyType != (Elements.ePartyType)2)
+            // Only a Y window with party type 2 keeps its units in ArenaUnitCtrls. Every other
+            // window refreshes UnitCtrls, a Y window its own keyed one.
+            if (!(PsImGuiWindows is PsImGuiWindows.BuffBattleStatusY or PsImGuiWindows.LogBattleStatusY && BattleDataProcessor.Instance.PartyType == (Elements.ePartyType)2))
             {
-                foreach (var x in UnitCtrls)
+                foreach (var x in (IEnumerable<UnitStatus>)(this as BattleData.BattleStatusY)?.UnitCtrls.Values ?? UnitCtrls.Values)
                 {
-                    x.Value.Update(logicalFrameCount);
+                    x.Update(logicalFrameCount);
                 }
             }
             else

@@ -40,6 +40,11 @@ public class BattleTests
         battle.OnReceiveLog(Entry(eBattleLogType.Damage, 10, 100201, 100101, kind: 21, value1: 300, current: 5000, targetSide: 200), 10);
         Assert.Equal("5000/5000(1.000)", BuffBattleStatusY.Instance.ArenaUnitCtrls[100201].Hp.Text);
         Assert.Equal("5000/5000(1.000)", LogBattleStatusY.Instance.ArenaUnitCtrls[100201].Hp.Text);
+        BuffBattleStatusY.Instance.EnabledBuffs[Kind.DEF] = true;
+        battle.OnBuff(600201, 100101, -1, true, -100, Kind.DEF, 7, 20);
+        BuffBattleStatusY.Instance.DisableBuff(600201, 7L);
+        Assert.Empty(BuffBattleStatusY.Instance.ArenaUnitCtrls[100201].BuffListFiltered);
+        BuffBattleStatusY.Instance.EnabledBuffs[Kind.DEF] = false;
     }
 
     [Fact]
@@ -61,6 +66,11 @@ public class BattleTests
         BuffBattleStatusX.Instance.SetStatus(100101, 300, "祈愿");
         BuffBattleStatusX.Instance.Update(100101, 250);
         Assert.Equal("[50]祈愿", unit.Status.Text);
+        BuffBattleStatusX.Instance.Update(400);
+        Assert.Equal("[-100]祈愿", unit.Status.Text);
+        LogBattleStatusY.Instance.SetStatus(Boss, 300, "祈愿");
+        LogBattleStatusY.Instance.Update(250);
+        Assert.Equal("[50]祈愿", LogBattleStatusY.Instance.UnitCtrls[(Boss, -1)].Status.Text);
 
         battle.OnBuff(100101, 100201, -1, true, 100, Kind.ATK, 1, 0);
         battle.OnBuff(100101, 100201, -1, true, -100, Kind.DEF, 2, 0);

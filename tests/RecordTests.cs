@@ -19,6 +19,8 @@ public class RecordTests
         Assert.Equal(1001511, info.ex_skill.Single().skill_id);
         Assert.Equal(new long[] { 0, 900, 600, 480, 240, 0 }, info.equip_slot.Select(e => e.enhancement_pt));
         Assert.Equal((15000L, 8L), (info.unique_equip_slot[0].enhancement_pt, ((UniqueEquipInfo)info.unique_equip_slot[0]).rank));
+        info.ex_equip_slot[0].ex_equipment_id = 2010101;
+        Assert.Equal(0, info.cb_ex_equip_slot[0].ex_equipment_id);
         CharacterProto proto = info;
         proto.s1level = 140; proto.s2level = 141; proto.ublevel = 142; proto.exlevel = 143;
         CharacterInfo back = proto;

@@ -147,18 +147,20 @@ public class CharacterInfo
     }
 
     /// <summary>
-    /// Creates three empty slots numbered 1 to 3. Both arrays hold the same ExEquipInfo objects, so
-    /// a field changed on one slot also changes in the other.
+    /// Creates three empty slots numbered 1 to 3 in each array. Each array holds its own
+    /// ExEquipInfo objects, so the normal and clan battle loadouts can differ.
     /// </summary>
     public void SetEx()
     {
         var slot = new List<ExEquipInfo>();
+        var cbSlot = new List<ExEquipInfo>();
         for (var i = 1; i < 4; i++)
         {
             slot.Add(new ExEquipInfo { slot = i, serial_id = 0, ex_equipment_id = 0, rank = 0 });
+            cbSlot.Add(new ExEquipInfo { slot = i, serial_id = 0, ex_equipment_id = 0, rank = 0 });
         }
         ex_equip_slot = slot.ToArray();
-        cb_ex_equip_slot = slot.ToArray();
+        cb_ex_equip_slot = cbSlot.ToArray();
     }
 
     /// <summary>
