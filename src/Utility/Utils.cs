@@ -1,71 +1,110 @@
-using System.Collections.Generic;
-using System.Linq;
-using System.Text.Json.Serialization;
-using System.Text.Json.Serialization.Metadata;
-using System.Text.Json;
 using System;
-using System.Reflection;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Threading.Tasks;
+using DearImGuiInjection;
+using PrincessStudioDefinition.Config;
+using PrincessStudioDefinition.Models;
+using PrincessStudioDefinition.Models.Db;
 
-namespace PrincessStudioDefinition.Utility
+namespace PrincessStudioDefinition.Utility;
+
+public static class Utils
 {
+    private static readonly Dictionary<long, string> unitName = new();
     /// <summary>
-    /// Writes dictionaries as a JSON array of Key/Value objects rather than a JSON object, so keys
-    /// need not be strings. It applies only to classes with a public parameterless constructor
-    /// where GetDictionaryKeyValueType finds the types.
+    /// Read when the class is first touched. If the file is missing or invalid, the type fails to
+    /// initialise and every Utils call throws.
     /// </summary>
-    public class DictionaryConverterFactory : JsonConverterFactory
-    {
-        public override bool CanConvert(Type typeToConvert)
-        {
-            return typeToConvert.IsClass
-                && typeToConvert.GetDictionaryKeyValueType() != null
-                && typeToConvert.GetConstructor(Type.EmptyTypes) != null;
-        }
+    private static readonly Dictionary<long, string> nicks =
+        JsonSerializer.Deserialize<Dictionary<long, string>>(File.ReadAllText(Path.Combine(DearImGuiInjection.DearImGuiInjection.AssetsFolderPath,
+            "locale", "nicknames.json")));
 
-        public override JsonConverter? CreateConverter(Type typeToConvert, JsonSerializerOptions options)
-        {
-            var keyValueType = typeToConvert.GetDictionaryKeyValueType() ?? throw new InvalidOperationException();
-            // MakeGenericType throws ArgumentException if the type fails the converter's
-            // IDictionary or new() constraints.
-            return Activator.CreateInstance(typeof(DictionaryAsArrayConverter<,,>).MakeGenericType(typeToConvert, keyValueType.Key, keyValueType.Value)) as JsonConverter;
-        }
+    /// <summary>
+    /// Lookup order: nickname (when enabled), cache, talent quest enemy, enemy, then unit. Returns
+    /// "???" when nothing matches.
+    /// </summary>
+    public static string CacheSearchName(long unit)
+    {
+        if (BattleConfigurations.UseNickNamesValue.Get() && nicks.TryGetValue(unit, out var nicksName))
+            return nicksName;
+
+        if (unitName.TryGetValue(unit, out var name))
+            return name;
+
+        // SingleOrDefault throws if two rows share an id, so ids must be unique within each table.
+        var unitEnemyParamDb =
+            MasterDataContext.Instance.talentQuestEnemyParameters.SingleOrDefault(p => p.EnemyId == unit);
+        if (unitEnemyParamDb != null) return unitEnemyParamDb.Name;
+
+        var enemyParamDb = MasterDataContext.Instance.EnemyParameters.SingleOrDefault(p => p.EnemyId == unit);
+        if (enemyParamDb != null) return enemyParamDb.Name;
+
+        var unitDataDb = MasterDataContext.Instance.UnitData.SingleOrDefault(p => p.UnitId == unit);
+        if (unitDataDb != null) return unitDataDb.UnitName;
+
+        return "???";
     }
 
-    public class DictionaryAsArrayConverter<TKey, TValue> : DictionaryAsArrayConverter<Dictionary<TKey, TValue>, TKey, TValue>
-        where TKey : notnull
+    public static string CacheSearchRealName(long unit)
     {
+        var unitDataDb = MasterDataContext.Instance.UnitData.SingleOrDefault(p => p.UnitId == unit);
+        if (unitDataDb != null) return unitDataDb.UnitName;
+        return "???";
     }
 
-    public class DictionaryAsArrayConverter<TDictionary, TKey, TValue> : JsonConverter<TDictionary>
-        where TDictionary : class, IDictionary<TKey, TValue>, new()
-        where TKey : notnull
+    /// <summary>
+    /// ".json" is appended, so pass the name without an extension. Default is returned only when
+    /// ignoreMissing is set and the file is absent.
+    /// </summary>
+    public static T GetDataFromFile<T>(string filename, bool ignoreMissing)
     {
-        public override TDictionary? Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+        filename += ".json";
+        if (ignoreMissing && !File.Exists(filename))
+            return default;
+
+        return JsonSerializer.Deserialize<T>(File.ReadAllText(filename));
+    }
+
+    public static void SaveDataToFile<T>(string filename, T t)
+    {
+        filename += ".json";
+        File.WriteAllText(filename, JsonSerializer.Serialize(t, new JsonSerializerOptions { WriteIndented = true }));
+    }
+
+    /// <summary>
+    /// Reads 1024-byte chunks until ReadAsync returns 0, the end of the stream.
+    /// </summary>
+    public static async Task<byte[]> ReadAllBytes(this Stream stream)
+    {
+        using var ms = new MemoryStream();
+        int count;
+        do
         {
-            // A JSON null yields null. A repeated key makes Add throw ArgumentException.
-            var list = JsonSerializer.Deserialize<List<KeyValueDTO>>(ref reader, options);
-            if (list == null) return default;
-            // A plain Dictionary is presized to the element count, and other dictionary types use
-            // their parameterless constructor.
-            var dictionary = (typeToConvert == typeof(Dictionary<TKey, TValue>)) ? (new Dictionary<TKey, TValue>(list.Count) as TDictionary) : (new TDictionary());
-            foreach (var pair in list)
+            var temp = new byte[1024];
+            count = await stream.ReadAsync(temp.AsMemory(0, 1024));
+            if (count > 0)
             {
-                dictionary.Add(pair.Key, pair.Value);
+                ms.Write(temp, 0, count);
             }
-            return dictionary;
-        }
+        } while (count > 0);
+        return ms.ToArray();
+    }
 
-        public override void Write(Utf8JsonWriter writer, TDictionary value, JsonSerializerOptions options)
-        {
-            // Key and Value names follow the options' naming policy, and Read must see the same
-            // names to round-trip.
-            JsonSerializer.Serialize(writer, value.Select(p => new KeyValueDTO { Key = p.Key, Value = p.Value }), options);
-        }
+    public static string CalcMd5(byte[] content)
+    {
+        using var md5 = MD5.Create();
+        // Two lowercase hex characters per byte give 32 characters for MD5's 16 bytes.
+        return string.Concat(md5.ComputeHash(content).Select(b => $"{b:x2}"));
+    }
 
-        private struct KeyValueDTO
-        {
-            public TKey Key { get; set; }
-            public TValue Value { get; set; }
-        }
+    public static string CalcMd5(string content)
+    {
+        return CalcMd5(Encoding.UTF8.GetBytes(content));
     }
 }
