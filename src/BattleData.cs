@@ -351,8 +351,6 @@ public class BattleData
         var sourceUnit = 0;
         var actionId = 0;
         var renderFrameCount = 0;
-        var paddingRight = Enum.GetValues(typeof(Elements.eBattleLogType)).OfType<Elements.eBattleLogType>().ToList()
-            .OrderByDescending(x => x.ToString().Length).First().ToString().Length;
         try
         {
             var type = (Elements.eBattleLogType)logData.battle_log_type;
@@ -363,13 +361,11 @@ public class BattleData
             targetUnit = 
                 logData.target_is_own_unit >= 200 &&
                 logData.target_unit_id< 1000000 ? logData.target_unit_id + 500000 : logData.target_unit_id;
-            var targetIsOwn = logData.target_is_own_unit;
             // Same shift as the target id: ids below 1000000 with a side flag of 200 or more get
             // 500000 added.
             sourceUnit = 
                 logData.source_is_own_unit >= 200 && 
                 logData.source_unit_id< 1000000 ? logData.source_unit_id + 500000 : logData.source_unit_id;
-            var sourceIsOwn = logData.source_is_own_unit;
             actionId = logData.action_id;
             renderFrameCount = logData.frame;
             var value1 = logData.value1;
@@ -377,7 +373,6 @@ public class BattleData
             var value3 = logData.value3;
             var value4 = logData.duration;
             var value5 = logData.current_value;
-            var value6 = logData.wave_count;
 
             stateLabelIndex = (int)type;
             description = "";
@@ -557,7 +552,7 @@ public class BattleData
                     // The state before comes from the entry's type, the state after from
                     // current_value.
                     var befState = ((Elements.Battle.Core.ActionState)logData.type).GetDescription();
-                    var nowState = ((Elements.Battle.Core.ActionState)(int)value5).GetDescription();
+                    var nowState = ((Elements.Battle.Core.ActionState)value5).GetDescription();
                     description = string.Format(
                         "text_target_name_from_description3_to_the_state_of_description2".GetLocalizedValue(),
                         description, targetUnitName, nowState, befState);
@@ -609,7 +604,6 @@ public class BattleData
                                 CurrentRenderFrameCount = logData.frame
                             });
 
-                        Action c = null;
                         var curState = (int)AllUnitLastStateDic[targetUnit].ChangStateTo;
                         // Records the interval just closed. It runs from the previous change's
                         // frames to this entry's frames and is tagged with the state the unit was
@@ -621,7 +615,7 @@ public class BattleData
                                 logicalFrameCount,
                                 logData.frame,
                                 curState,
-                                c, (int)value1
+                                null, (int)value1
                                 ));
                         // Must run after both lists are appended, since they read the previous
                         // last state.
@@ -635,7 +629,7 @@ public class BattleData
 
                     break;
                 case Elements.eBattleLogType.ChangeSkillState:
-                    var afterStateName = ((Elements.Battle.Core.ActionState)(int)value5).GetDescription();
+                    var afterStateName = ((Elements.Battle.Core.ActionState)value5).GetDescription();
                     if (!StateNames.TryGetValue(value1, out var stateName2))
                     {
                         var skillData = MasterDataContext.Instance.SkillData.FirstOrDefault(s => s.SkillId == value1);

@@ -291,14 +291,14 @@ namespace PrincessStudioDefinition
                 case Elements.ePartyType.TrainingArenaQuest_S3:
                 case Elements.ePartyType.TrainingArenaQuest_S4:
                 case Elements.ePartyType.TrainingArenaQuest_S5:
-                    BuffBattleStatusY.Instance.SetUnitId(bosses.Select(i => (int)i).ToArray()); ;
+                    BuffBattleStatusY.Instance.SetUnitId(bosses.Select(i => (int)i).ToArray());
                     break;
             }
             LogBattleStatusY.Instance.Initial(Models.Overlay.Enum.PsImGuiWindows.LogBattleStatusY);
             switch (partyType)
             {
                 case Elements.ePartyType.ClanBattle:
-                    LogBattleStatusY.Instance.SetUnitId(opp.Select(i => (int)i.unit_id).ToArray()); ;
+                    LogBattleStatusY.Instance.SetUnitId(opp.Select(i => (int)i.unit_id).ToArray());
                     break;
                 case Elements.ePartyType.ClanBattleMultiWave:
                 case Elements.ePartyType.ClanBattleOneWave:
@@ -309,7 +309,7 @@ namespace PrincessStudioDefinition
                 case Elements.ePartyType.TrainingArenaQuest_S3:
                 case Elements.ePartyType.TrainingArenaQuest_S4:
                 case Elements.ePartyType.TrainingArenaQuest_S5:
-                    LogBattleStatusY.Instance.SetUnitId(bosses.Select(i => (int)i).ToArray()); ;
+                    LogBattleStatusY.Instance.SetUnitId(bosses.Select(i => (int)i).ToArray());
                     break;
             }
             BuffBattleStatusZ.Instance.Initial(Models.Overlay.Enum.PsImGuiWindows.BuffBattleStatusZ);
@@ -542,7 +542,7 @@ namespace PrincessStudioDefinition
                 LogicalFrameCount = (int)logicalFrameCount;
             }
             // Time in 60 fps frames, as in OnBossDEFChange.
-            var spar = new Models.Battle.ValueChangeData((int)Mathf.RoundToInt((BattleTotalTime - LimitTime) * 60), hp);
+            var spar = new Models.Battle.ValueChangeData(Mathf.RoundToInt((BattleTotalTime - LimitTime) * 60), hp);
             BuffBattleStatusX.Instance.UpdateHp(unitid, hp);
             BuffBattleStatusY.Instance.UpdateHp(unitid, hp);
             BuffBattleStatusZ.Instance.UpdateHp(unitid, hp);

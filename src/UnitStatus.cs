@@ -65,7 +65,6 @@ namespace PrincessStudioDefinition
 		}
 		public void AddBuff(BuffData data)
 		{
-			var damageRatio = data.Nowis - data.Endat;
 			BuffList.Add(data);
 		}
 		/// <summary>

@@ -43,8 +43,8 @@ namespace PrincessStudioDefinition.Models
             {
                 slot = exEquipInfo.slot,
                 serial_id = exEquipInfo.serial_id,
-                ex_equipment_id = GenerateUserExEquip().FirstOrDefault((User_Ex_Equip x) => (long?)x.serial_id == exEquipInfo.serial_id)?.ex_equipment_id ?? 0,
-                rank = GenerateUserExEquip().FirstOrDefault((User_Ex_Equip x) => (long?)x.serial_id == exEquipInfo.serial_id)?.rank ?? 0
+                ex_equipment_id = GenerateUserExEquip().FirstOrDefault(x => x.serial_id == exEquipInfo.serial_id)?.ex_equipment_id ?? 0,
+                rank = GenerateUserExEquip().FirstOrDefault(x => x.serial_id == exEquipInfo.serial_id)?.rank ?? 0
             };
         }
 
@@ -56,7 +56,7 @@ namespace PrincessStudioDefinition.Models
             return new ExEquipInfo
             {
                 slot = exEquipInfo.slot,
-                serial_id = GenerateUserExEquip().FirstOrDefault((User_Ex_Equip x) => (long?)x.ex_equipment_id == exEquipInfo.ex_equipment_id && x.rank == exEquipInfo.rank)?.serial_id ?? 0,
+                serial_id = GenerateUserExEquip().FirstOrDefault(x => x.ex_equipment_id == exEquipInfo.ex_equipment_id && x.rank == exEquipInfo.rank)?.serial_id ?? 0,
                 ex_equipment_id = exEquipInfo.ex_equipment_id,
                 rank = exEquipInfo.rank
             };
@@ -72,24 +72,22 @@ namespace PrincessStudioDefinition.Models
             if (cache == null)
             {
                 List<User_Ex_Equip> list = new List<User_Ex_Equip>();
-                int num = 1;
-                ExEquipmentData[] exEquipmentDatas = MasterDataContext.Instance.exEquipmentDatas;
-                foreach (ExEquipmentData exEquipment in exEquipmentDatas)
+                int serialId = 1;
+                foreach (ExEquipmentData exEquipment in MasterDataContext.Instance.exEquipmentDatas)
                 {
-                    foreach (ExEquipmentEnhanceData item in MasterDataContext.Instance.exEquipmentEnhanceDatas.Where((ExEquipmentEnhanceData x) => x.Rarity == exEquipment.Rarity))
+                    foreach (ExEquipmentEnhanceData enhance in MasterDataContext.Instance.exEquipmentEnhanceDatas.Where(x => x.Rarity == exEquipment.Rarity))
                     {
                         // Convert.ToInt32 throws OverflowException for values outside the int
                         // range.
-                        User_Ex_Equip item2 = new User_Ex_Equip
+                        list.Add(new User_Ex_Equip
                         {
-                            serial_id = num,
+                            serial_id = serialId,
                             ex_equipment_id = Convert.ToInt32(exEquipment.ExEquipmentId),
-                            enhancement_pt = Convert.ToInt32(item.TotalPoint),
-                            rank = Convert.ToInt32(item.RankupLevel),
+                            enhancement_pt = Convert.ToInt32(enhance.TotalPoint),
+                            rank = Convert.ToInt32(enhance.RankupLevel),
                             protection_flag = 1
-                        };
-                        list.Add(item2);
-                        num++;
+                        });
+                        serialId++;
                     }
                 }
 

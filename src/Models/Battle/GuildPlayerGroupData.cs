@@ -197,7 +197,7 @@ namespace PrincessStudioDefinition.Models.Battle
                     Rank = (int)proto.promotion,
                     EquipLevel = proto.equip.Select(ToInt).ToArray(),
                     SkillLevel = new int[4] { (int)proto.ublevel, (int)proto.s1level, (int)proto.s2level, (int)proto.exlevel },
-                    PlayLoveDic = proto.GetLoveDict(characters).ToDictionary((KeyValuePair<long, long> p) => (int)p.Key, (KeyValuePair<long, long> p) => (int)p.Value)
+                    PlayLoveDic = proto.GetLoveDict(characters).ToDictionary(p => (int)p.Key, p => (int)p.Value)
                 };
             }
         }

@@ -44,8 +44,8 @@ namespace PrincessStudioDefinition.Models.Battle
         }
         public void ShowDetail()
         {
-            var num = (float)(EndLogicalFrameCount - StartLogicalFrameCount) / 60f;
-            Log.Message($"{GetDescription()} {num}s");
+            var seconds = (EndLogicalFrameCount - StartLogicalFrameCount) / 60f;
+            Log.Message($"{GetDescription()} {seconds}s");
         }
     }
 }
