@@ -371,8 +371,8 @@ public class BattleData
             var value1 = logData.value1;
             var value2 = logData.value2;
             var value3 = logData.value3;
-            var value4 = logData.duration;
-            var value5 = logData.current_value;
+            var duration = logData.duration;
+            var currentValue = logData.current_value;
 
             stateLabelIndex = (int)type;
             description = "";
@@ -449,8 +449,8 @@ public class BattleData
                     if (renderFrameCount == 0)
                     {
                         //initialize
-                        Maxhp[targetUnit] = value5;
-                        description = string.Format("text_target_name_initialize_HP_semicolon_current_value".GetLocalizedValue(), description, targetUnitName, value5);
+                        Maxhp[targetUnit] = currentValue;
+                        description = string.Format("text_target_name_initialize_HP_semicolon_current_value".GetLocalizedValue(), description, targetUnitName, currentValue);
                     }
                     else
                     {
@@ -468,7 +468,7 @@ public class BattleData
                             description = string.Format("text_of_skill_name".GetLocalizedValue(), description, skillName);
                         description = string.Format(
                             "text_value_pts_value2_value3_text4_remain_HP_current_value".GetLocalizedValue(),
-                            description, value1, value2, value3, damageType, value5);
+                            description, value1, value2, value3, damageType, currentValue);
 
                         //--other temp
                         BattleDataProcessor.Instance.OnUnitHPChange(targetUnit, false, (int)logData.current_value);
@@ -479,17 +479,17 @@ public class BattleData
                         // 0.5. It is empty when no frame 0 entry recorded a max HP for this unit.
                         addv.Source = string.Format(
                             "test1_source_name_skill_name_test2_value_value2_value3".GetLocalizedValue(),
-                            (Maxhp.TryGetValue(targetUnit, out var mhp) ? (value5 * 1f / mhp).ToString() : ""), sourceUnitName, skillName,
+                            (Maxhp.TryGetValue(targetUnit, out var mhp) ? (currentValue * 1f / mhp).ToString() : ""), sourceUnitName, skillName,
                             (kind%10)==1 ? "物理伤害".GetLocalizedValue() : "魔法伤害".GetLocalizedValue(), value1, value2, value3);
                         addv.BuffParam = UnitCtrl.BuffParamKind.HP;
                         // Stamps the stored LogicalFrameCount, not the logicalFrameCount argument
                         // of Parse.
                         addv.LogicalFrameCount = LogicalFrameCount;
                         addv.Unit = targetUnit;
-                        addv.Val = (int)value5;
-                        // For damage the part comes from value4 (duration). Buff entries take it
-                        // from value3.
-                        addv.Part = value4;
+                        addv.Val = (int)currentValue;
+                        // For damage the part comes from duration. Buff entries take it from
+                        // value3.
+                        addv.Part = duration;
                         OnValChange(addv);
                     }
 
@@ -502,21 +502,21 @@ public class BattleData
                     if (!string.IsNullOrEmpty(skillName)) 
                         description = string.Format("text_of_skill_name".GetLocalizedValue(), description, skillName);
                     description = string.Format("text_AbnormalState_description_EstimatedProlong_current_value_frame_value_value".GetLocalizedValue(),
-                        description, statusType, value5, value1);
+                        description, statusType, currentValue, value1);
                     break;
                 case Elements.eBattleLogType.Heal:
                     description = string.Format("text_target_name_by".GetLocalizedValue(), description, targetUnitName);
                     if (!string.IsNullOrEmpty(sourceUnitName)) 
                         description += sourceUnitName;
-                    description = string.Format("text_heal_healedAmount_value_current_HP_current_value".GetLocalizedValue(), description, value1, value5);
+                    description = string.Format("text_heal_healedAmount_value_current_HP_current_value".GetLocalizedValue(), description, value1, currentValue);
                     //グラフ用データ
                     var addv2 = new ValChangeData();
                     addv2.Source = string.Format("test1_source_name_skill_name_heal_value".GetLocalizedValue(),
-                        (Maxhp.TryGetValue(targetUnit, out var mhp2) ? (value5 * 1f / mhp2).ToString() : ""), sourceUnitName, skillName, value1);
+                        (Maxhp.TryGetValue(targetUnit, out var mhp2) ? (currentValue * 1f / mhp2).ToString() : ""), sourceUnitName, skillName, value1);
                     addv2.BuffParam = UnitCtrl.BuffParamKind.HP;
                     addv2.LogicalFrameCount = LogicalFrameCount;
                     addv2.Unit = targetUnit;
-                    addv2.Val =  (int)value5;
+                    addv2.Val =  (int)currentValue;
                     OnValChange(addv2);
                     break;
                 case Elements.eBattleLogType.BufDebuf:
@@ -543,7 +543,7 @@ public class BattleData
                     addv3.BuffParam = (UnitCtrl.BuffParamKind)(kind % 1000);
                     addv3.LogicalFrameCount = LogicalFrameCount;
                     addv3.Unit = targetUnit;
-                    addv3.Val = (int)value5;
+                    addv3.Val = (int)currentValue;
                     addv3.Part = value3;
                     OnValChange(addv3);
 
@@ -552,7 +552,7 @@ public class BattleData
                     // The state before comes from the entry's type, the state after from
                     // current_value.
                     var befState = ((Elements.Battle.Core.ActionState)logData.type).GetDescription();
-                    var nowState = ((Elements.Battle.Core.ActionState)value5).GetDescription();
+                    var nowState = ((Elements.Battle.Core.ActionState)currentValue).GetDescription();
                     description = string.Format(
                         "text_target_name_from_description3_to_the_state_of_description2".GetLocalizedValue(),
                         description, targetUnitName, nowState, befState);
@@ -629,7 +629,7 @@ public class BattleData
 
                     break;
                 case Elements.eBattleLogType.ChangeSkillState:
-                    var afterStateName = ((Elements.Battle.Core.ActionState)value5).GetDescription();
+                    var afterStateName = ((Elements.Battle.Core.ActionState)currentValue).GetDescription();
                     if (!StateNames.TryGetValue(value1, out var stateName2))
                     {
                         var skillData = MasterDataContext.Instance.SkillData.FirstOrDefault(s => s.SkillId == value1);
@@ -647,13 +647,13 @@ public class BattleData
                     if (kind!=(int)Elements.eSetEnergyType.相手に対する吸収する)
                     {
                         description = string.Format("text_target_name_by_means_of_test1_incite_TP_to_current_value".GetLocalizedValue(),
-                            description, targetUnitName, ((Elements.eSetEnergyType)kind).GetDescription(), value5);
+                            description, targetUnitName, ((Elements.eSetEnergyType)kind).GetDescription(), currentValue);
 
                         //バフ用データ
                         OnUnitTPChange(new UnitCtrl()
                         {
                             UnitId = targetUnit,
-                            Energy = value5
+                            Energy = currentValue
                         });
 
                         //グラフ用データ
@@ -662,7 +662,7 @@ public class BattleData
                         addv4.BuffParam = UnitCtrl.BuffParamKind.TP;
                         addv4.LogicalFrameCount = LogicalFrameCount;
                         addv4.Unit = targetUnit;
-                        addv4.Val =  (int)value5;
+                        addv4.Val =  (int)currentValue;
                         OnValChange(addv4);
                     }
 

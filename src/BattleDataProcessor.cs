@@ -158,14 +158,14 @@ namespace PrincessStudioDefinition
             {
                 foreach (int unitid in AllUnitStateChangeDic.Keys)
                 {
-                    Elements.BattleLogData dat = new();
+                    Elements.BattleLogData finishLog = new();
                     // A log is sent for each unit at the finish frame. It is kept only if Parse
                     // gives it a description.
-                    dat.SetBattleLogType(6);
-                    dat.SetTargetUnitId(unitid);
-                    dat.SetType(8);
-                    dat.SetFrame(renderFrameCount);
-                    OnReceiveLog(dat, logicalFrameCount);
+                    finishLog.SetBattleLogType(6);
+                    finishLog.SetTargetUnitId(unitid);
+                    finishLog.SetType(8);
+                    finishLog.SetFrame(renderFrameCount);
+                    OnReceiveLog(finishLog, logicalFrameCount);
                     if (AllUnitAbnormalStateDic.ContainsKey(unitid))
                     {
                         // States still active are closed at the finish frame and copied to the
@@ -329,25 +329,25 @@ namespace PrincessStudioDefinition
         {
             LogicalFrameCount = logicalFrameCount;
             // Elapsed time in 60 fps frames. For example, 90 s total with 75.5 s left gives 870.
-            var exectTime = (int)System.Math.Round((BattleTotalTime - LimitTime) * 60);
-            void ed(List<Models.Battle.ValueChangeData> a, bool t)
+            var execTime = (int)System.Math.Round((BattleTotalTime - LimitTime) * 60);
+            void AddPoint(List<Models.Battle.ValueChangeData> points, bool physical)
             {
-                var tdef = t ? Def : MagicDef;
-                var calData = a.FindLast(a1 => a1.Index == partsIndex);
+                var def = physical ? Def : MagicDef;
+                var lastPoint = points.FindLast(p => p.Index == partsIndex);
                 // forceAdd always appends. Otherwise a point is added only when this part's value
                 // differs from its last point. The physical and magic lists are checked
                 // separately.
-                if (calData == null | forceAdd)
+                if (lastPoint == null | forceAdd)
                 {
-                    a.Add(new(partsIndex, exectTime, tdef, 0, ""));
+                    points.Add(new(partsIndex, execTime, def, 0, ""));
                 }
-                else if (tdef != calData.YValue)
+                else if (def != lastPoint.YValue)
                 {
-                    a.Add(new(partsIndex, exectTime, tdef, 0, ""));
+                    points.Add(new(partsIndex, execTime, def, 0, ""));
                 }
             }
-            ed(BossDefChangeDic, true);
-            ed(BossMgcDefChangeDic, false);
+            AddPoint(BossDefChangeDic, true);
+            AddPoint(BossMgcDefChangeDic, false);
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace PrincessStudioDefinition
                 {
                     Kind = kind,
                     Nowis = logicalFrameCount,
-                    Endat = logicalFrameCount + (Frames.TryGetValue(hashcode, out int tmp) ? tmp : 0),
+                    Endat = logicalFrameCount + (Frames.TryGetValue(hashcode, out int frames) ? frames : 0),
                     Description = $"{sourceName} {(val > 0 ? '+' : '-')}{System.Math.Abs(val)}",
                     Hashcode = source == 0 ? System.Math.Abs(val) + (int)kind * 1193046 : hashcode,
                     Unit = unit,
@@ -406,7 +406,7 @@ namespace PrincessStudioDefinition
                 {
                     Kind = kind,
                     Nowis = logicalFrameCount,
-                    Endat = logicalFrameCount + (Frames.TryGetValue(hashcode, out int ttmp) ? ttmp : 0),
+                    Endat = logicalFrameCount + (Frames.TryGetValue(hashcode, out frames) ? frames : 0),
                     Description = $"{sourceName}{kind.GetDescription()} {(val > 0 ? '+' : '-')}{System.Math.Abs(val)}",
                     Hashcode = source == 0 ? System.Math.Abs(val) + (int)kind * 1193046 : hashcode,
                     Unit = unit,
@@ -416,7 +416,7 @@ namespace PrincessStudioDefinition
                 {
                     Kind = kind,
                     Nowis = logicalFrameCount,
-                    Endat = logicalFrameCount + (Frames.TryGetValue(hashcode, out int tmpttmp) ? tmpttmp : 0),
+                    Endat = logicalFrameCount + (Frames.TryGetValue(hashcode, out frames) ? frames : 0),
                     Description = $"{sourceName}{kind.GetDescription()} {(val > 0 ? '+' : '-')}{System.Math.Abs(val)}",
                     Hashcode = source == 0 ? System.Math.Abs(val) + (int)kind * 1193046 : hashcode,
                     Unit = unit,
@@ -471,9 +471,9 @@ namespace PrincessStudioDefinition
                 damageData.CanAddToTotal = isBoss;
                 damageData.Target = target;
                 damageData.Source = source;
-                if (PlayerUnitDamageDic.TryGetValue(source, out var val))
+                if (PlayerUnitDamageDic.TryGetValue(source, out var damages))
                 {
-                    val.Add(damageData);
+                    damages.Add(damageData);
                 }
                 else
                 {
@@ -486,28 +486,28 @@ namespace PrincessStudioDefinition
                 // one item.
                 if (AllUnitSkillExecDic.ContainsKey(source))
                 {
-                    var tt = AllUnitSkillExecDic[source].Last();
-                    if (tt.ActionExecDatas.Any(a => a.ActionID == actionId)) { tt.TryAddDamageData(damageData); }
+                    var lastSkill = AllUnitSkillExecDic[source].Last();
+                    if (lastSkill.ActionExecDatas.Any(a => a.ActionID == actionId)) { lastSkill.TryAddDamageData(damageData); }
                 }
 
                 if (damageData.CanAddToTotal)
                 {
                     TotalDealtDamage += damageData.DealtDamage;
-                    var a = (long)(damageData.DealtDamage / 1.0f);
-                    long b = 0;
+                    var baseDamage = (long)(damageData.DealtDamage / 1.0f);
+                    long criticalBonus = 0;
                     if (damageData.IsCritical)
                     {
                         // On a crit the dealt damage is split into a non-crit base and the crit
                         // bonus. For example, 2000 dealt at rate 2.0 gives a base of 1000 and adds
                         // 1000 to the critical total.
-                        a = (long)(damageData.DealtDamage / damageData.CriticalDamageRateDoubled);
-                        b = damageData.DealtDamage - a;
-                        TotalCriticalDamage += b;
+                        baseDamage = (long)(damageData.DealtDamage / damageData.CriticalDamageRateDoubled);
+                        criticalBonus = damageData.DealtDamage - baseDamage;
+                        TotalCriticalDamage += criticalBonus;
                     }
-                    // Expected damage treats the base `a` as a non-crit hit and adds the crit
-                    // bonus weighted by the crit rate, with the rate capped at 1. For example,
-                    // base 1000, rate 2.0 and crit rate 0.3 give 1000 * (1 + 0.3 * 1.0) = 1300.
-                    TotalExpectedDamage += (long)(a * (1 + System.Math.Min(damageData.CriticalRate, 1) * (damageData.CriticalDamageRateDoubled - 1)));
+                    // Expected damage treats the base as a non-crit hit and adds the crit bonus
+                    // weighted by the crit rate, with the rate capped at 1. For example, base
+                    // 1000, rate 2.0 and crit rate 0.3 give 1000 * (1 + 0.3 * 1.0) = 1300.
+                    TotalExpectedDamage += (long)(baseDamage * (1 + System.Math.Min(damageData.CriticalRate, 1) * (damageData.CriticalDamageRateDoubled - 1)));
                     ClanBattleDamageList.Add(new(damageData.LogicalFrameCount, TotalDealtDamage, TotalExpectedDamage));
                 }
             }
@@ -522,11 +522,11 @@ namespace PrincessStudioDefinition
         public void OnReceiveLog(Elements.BattleLogData logData, int logicalFrameCount)
         {
             LogicalFrameCount = logicalFrameCount;
-            var d = Parse(logData, logicalFrameCount);
+            var log = Parse(logData, logicalFrameCount);
             // Logs with no description are dropped and do not trigger scrolling.
-            if (string.IsNullOrEmpty(d.Description)) { return; }
+            if (string.IsNullOrEmpty(log.Description)) { return; }
             ScrollToBottom = true;
-            ReceivedLogList.Add(d);
+            ReceivedLogList.Add(log);
         }
 
         /// <summary>
@@ -542,20 +542,20 @@ namespace PrincessStudioDefinition
                 LogicalFrameCount = (int)logicalFrameCount;
             }
             // Time in 60 fps frames, as in OnBossDEFChange.
-            var spar = new Models.Battle.ValueChangeData(Mathf.RoundToInt((BattleTotalTime - LimitTime) * 60), hp);
+            var hpChange = new Models.Battle.ValueChangeData(Mathf.RoundToInt((BattleTotalTime - LimitTime) * 60), hp);
             BuffBattleStatusX.Instance.UpdateHp(unitid, hp);
             BuffBattleStatusY.Instance.UpdateHp(unitid, hp);
             BuffBattleStatusZ.Instance.UpdateHp(unitid, hp);
             LogBattleStatusX.Instance.UpdateHp(unitid, hp);
             LogBattleStatusY.Instance.UpdateHp(unitid, hp);
             LogBattleStatusZ.Instance.UpdateHp(unitid, hp);
-            if (AllUnitHPDic.TryGetValue(unitid, out var data1))
+            if (AllUnitHPDic.TryGetValue(unitid, out var hpChanges))
             {
-                data1.Add(spar);
+                hpChanges.Add(hpChange);
             }
             else
             {
-                AllUnitHPDic.Add(unitid, new() { spar });
+                AllUnitHPDic.Add(unitid, new() { hpChange });
             }
         }
 

@@ -83,13 +83,13 @@ namespace PrincessStudioDefinition
                     // Always registers exactly five units. Distinct deck ids fill the slots from
                     // the front and placeholders fill the rest, e.g. {3,3,7} gives 3,7,30,40,50.
                     // More than five distinct ids throws IndexOutOfRangeException.
-                    var defInt = 10;
-                    var defDam = new int[] { defInt, defInt + 10, defInt + 20, defInt + 30, defInt + 40 };
-                    var wk = decks.Distinct().ToArray();
-                    for (int i = 0; i < wk.Length; i++) { defDam[i] = wk[i]; }
-                    for (int i = 0; i < defDam.Length; i++)
+                    var placeholder = 10;
+                    var units = new int[] { placeholder, placeholder + 10, placeholder + 20, placeholder + 30, placeholder + 40 };
+                    var distinctIds = decks.Distinct().ToArray();
+                    for (int i = 0; i < distinctIds.Length; i++) { units[i] = distinctIds[i]; }
+                    for (int i = 0; i < units.Length; i++)
                     {
-                        UnitCtrls.Add(defDam[i], new UnitStatus(EnabledBuffs).SetUnitId(defDam[i]));
+                        UnitCtrls.Add(units[i], new UnitStatus(EnabledBuffs).SetUnitId(units[i]));
                     }
                     break;
             }

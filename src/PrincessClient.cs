@@ -92,7 +92,7 @@ namespace PrincessStudioDefinition
         /// </summary>
         public static string GetUbList()
         {
-            var tass = GetUbTimes()
+            var slotQueues = GetUbTimes()
                 .SelectMany((l, i) => l.Select(t => (t, i)))
                 .GroupBy(g => (int)g.t)
                 .OrderBy(g => g.Key)
@@ -135,7 +135,7 @@ namespace PrincessStudioDefinition
             // Ids are assigned while the six slot lines are enumerated. This only works because
             // Concat finishes the first sequence before it reads id.
             var id = new List<UbStatus>();
-            return string.Join('\n', tass
+            return string.Join('\n', slotQueues
                 .Select(q => string.Join(',', q.Select(u => { id.Add(u); return id.Count - 1; })))
                 .Concat(id.Select(s => $"{id.IndexOf(s.Depending)},{s.Frame}")));
         }

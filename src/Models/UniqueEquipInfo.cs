@@ -25,14 +25,14 @@ namespace PrincessStudioDefinition.Models
             }
 
             // Without enhance data, points fall back to 0 and rank falls back to 1.
-            var typedData = UniqueEquipmentEnhanceData.FromEnhanceLevel(enhancement_level, equip_slot);
+            var enhanceData = UniqueEquipmentEnhanceData.FromEnhanceLevel(enhancement_level, equip_slot);
             return new UniqueEquipInfo
             {
                 id = equipid,
                 is_slot = 1,
                 enhancement_level = enhancement_level,
-                enhancement_pt = typedData?.TotalPoint ?? 0,
-                rank = typedData?.Rank ?? 1
+                enhancement_pt = enhanceData?.TotalPoint ?? 0,
+                rank = enhanceData?.Rank ?? 1
             };
         }
     }

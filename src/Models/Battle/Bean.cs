@@ -50,8 +50,8 @@ namespace PrincessStudioDefinition.Models.Battle
         {
             // Matching uses the render frame, not the logical frame, so damage landing on another
             // render frame never merges here.
-            var d = ActionExecDatas.Find(a => a.ExecRenderFrameCount == damageData.RenderFrameCount && a.TargetNames.Contains(damageData.Target.CacheSearchName()));
-            if (d == null)
+            var matching = ActionExecDatas.Find(a => a.ExecRenderFrameCount == damageData.RenderFrameCount && a.TargetNames.Contains(damageData.Target.CacheSearchName()));
+            if (matching == null)
             {
                 var action = new UnitActionExecData();
                 // Marks actions that were created from damage alone, with no matching action.
@@ -61,7 +61,7 @@ namespace PrincessStudioDefinition.Models.Battle
             }
             else
             {
-                d.AddDamageDes(damageData);
+                matching.AddDamageDes(damageData);
             }
         }
     }

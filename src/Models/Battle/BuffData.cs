@@ -57,9 +57,9 @@ namespace PrincessStudioDefinition.Models.Battle
         /// </summary>
         public override int GetHashCode()
         {
-            int num = Hashcode.GetHashCode();
-            int num2 = (int)(Hashcode >> 32);
-            return num * 397 ^ num2;
+            int hash = Hashcode.GetHashCode();
+            int high = (int)(Hashcode >> 32);
+            return hash * 397 ^ high;
         }
         public override string ToString()
         {

@@ -78,14 +78,14 @@ namespace PrincessStudioDefinition.Models.Battle
 
 
         /// <summary>
-        /// Always creates at least six empty lists. A larger t adds more.
+        /// Always creates at least six empty lists. A larger count adds more.
         /// </summary>
-        public GuildPlayerGroupData(int t = 6)
+        public GuildPlayerGroupData(int count = 6)
         {
             UBExecTimeData = new List<List<float>>();
-            if (t < 6)
-                t = 6;
-            for (int i = 0; i < t; i++)
+            if (count < 6)
+                count = 6;
+            for (int i = 0; i < count; i++)
                 UBExecTimeData.Add(new List<float>());
         }
 

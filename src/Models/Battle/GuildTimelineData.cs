@@ -91,11 +91,11 @@ namespace PrincessStudioDefinition.Models.Battle
 
 
         /// <summary>
-        /// Passes t through, so the player group gets at least six UB lists.
+        /// Passes count through, so the player group gets at least six UB lists.
         /// </summary>
-        public GuildTimelineData(int t)
+        public GuildTimelineData(int count)
         {
-            PlayerGroupData = new GuildPlayerGroupData(t);
+            PlayerGroupData = new GuildPlayerGroupData(count);
         }
 
 

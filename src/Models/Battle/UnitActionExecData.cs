@@ -88,13 +88,13 @@ namespace PrincessStudioDefinition.Models.Battle
         /// </summary>
         public string GetDescribe()
         {
-            string[] array = Describe.Split("\n");
-            if (array.Length != 2)
+            string[] lines = Describe.Split("\n");
+            if (lines.Length != 2)
             {
                 return Describe;
             }
 
-            return array[1];
+            return lines[1];
         }
 
         /// <summary>
