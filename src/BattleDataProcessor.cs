@@ -113,7 +113,7 @@ namespace PrincessStudioDefinition
 
             if (abnormalData.IsBuff)
             {
-                if (abnormalData.BuffParamKind == 14) { return; }
+                if (abnormalData.BuffParamKind == (int)Models.Battle.UnitCtrl.BuffParamKind.RECEIVE_CRITICAL_DAMAGE_RATE) { return; }
                 // A buff is matched by kind and value, taking the first one found. An ailment is
                 // matched by state, taking the most recent.
                 dataToRemove = AllUnitAbnormalStateDic[unitid].Find(a => a.BuffParamKind == abnormalData.BuffParamKind && a.MainValue == abnormalData.MainValue);
@@ -161,7 +161,7 @@ namespace PrincessStudioDefinition
                     Elements.BattleLogData finishLog = new();
                     // A log is sent for each unit at the finish frame. It is kept only if Parse
                     // gives it a description.
-                    finishLog.SetBattleLogType(6);
+                    finishLog.SetBattleLogType((int)Elements.eBattleLogType.ChangeActionState);
                     finishLog.SetTargetUnitId(unitid);
                     finishLog.SetType(8);
                     finishLog.SetFrame(renderFrameCount);
@@ -218,7 +218,7 @@ namespace PrincessStudioDefinition
                     // is.
                     OnUnitHPChange(unit.UnitId, unit.IsOther, unit.Hp);
                     OnUnitTPChange(unit, null);
-                    var list = ReceivedLogList.FindAll(a => (a.LogType == 7) && a.SourceUnitID == unit.UnitId);
+                    var list = ReceivedLogList.FindAll(a => (a.LogType == (int)Elements.eBattleLogType.ChangeSkillState) && a.SourceUnitID == unit.UnitId);
                     var ubtimes = new List<float>();
                     var ubrealtimes = new List<float>();
                     foreach (var item in list)
@@ -226,7 +226,7 @@ namespace PrincessStudioDefinition
                         // Tie-break for ultimates logged in the same logical frame: 0.01 is added
                         // for each earlier one by render frame. The third one in frame 1200
                         // becomes 1200.02. Equal render frames get the same offset.
-                        ubtimes.Add(item.LogicalFrameCount + 0.01f * ReceivedLogList.Count(a => a.LogType == 7 && a.LogicalFrameCount == item.LogicalFrameCount && (a.RenderFrameCount < item.RenderFrameCount)));
+                        ubtimes.Add(item.LogicalFrameCount + 0.01f * ReceivedLogList.Count(a => a.LogType == (int)Elements.eBattleLogType.ChangeSkillState && a.LogicalFrameCount == item.LogicalFrameCount && (a.RenderFrameCount < item.RenderFrameCount)));
                         ubrealtimes.Add(item.RenderFrameCount);
                     }
                     // One list is added per unit, in unitCtrls order.

@@ -31,9 +31,9 @@ namespace PrincessStudioDefinition
         }
         public void Update(int logicalFrameCount)
         {
-            // Only a Y window with party type 2 keeps its units in ArenaUnitCtrls. Every other
+            // Only a Y window in ClanBattle keeps its units in ArenaUnitCtrls. Every other
             // window refreshes UnitCtrls, a Y window its own keyed one.
-            if (!(PsImGuiWindows is PsImGuiWindows.BuffBattleStatusY or PsImGuiWindows.LogBattleStatusY && BattleDataProcessor.Instance.PartyType == (Elements.ePartyType)2))
+            if (!(PsImGuiWindows is PsImGuiWindows.BuffBattleStatusY or PsImGuiWindows.LogBattleStatusY && BattleDataProcessor.Instance.PartyType == Elements.ePartyType.ClanBattle))
             {
                 foreach (var x in (IEnumerable<UnitStatus>)(this as BattleData.BattleStatusY)?.UnitCtrls.Values ?? UnitCtrls.Values)
                 {

@@ -90,12 +90,12 @@ namespace PrincessStudioDefinition.Config
             UseAutoUBValue = new BepInExConfigEntry<bool>(Config.Bind(
                 "AutoUB"
                 , "UseAutoUB"
-                , false
+                , UseAutoUBDefault
                 , "Key for switching AutoUB_GUI."));
             AutoUBCommandValue = new BepInExConfigEntry<string>(Config.Bind(
                 "AutoUB"
                 , "AutoUBCommands"
-                , ""
+                , AutoUBCommandsDefault
                 , "String for AutoUB_CLI commands."));
             MinionValues = new BepInExConfigEntry<int[]>(Config.Bind(
                 "BattleStatus"
@@ -105,7 +105,7 @@ namespace PrincessStudioDefinition.Config
             UseNickNamesValue = new BepInExConfigEntry<bool>(Config.Bind(
                  "General"
                 , "UseNickName"
-                , false
+                , UseNickNameDefault
                 , "Key for whether to use character nicknames."));
             AutoUB_GUISelectedIndexValue = new BepInExConfigEntry<int>(Config.Bind(
                 "AutoUB"
@@ -115,7 +115,7 @@ namespace PrincessStudioDefinition.Config
             BattleFlagValue = new BepInExConfigEntry<string>(Config.Bind(
                 "General"
                 , "BattleFlag"
-                , ""
+                , BattleFlagDefault
                 , "Key for battle flags."));
             LimitTimeValue = new BepInExConfigEntry<int>(Config.Bind(
                 "AutoUB"
@@ -130,7 +130,7 @@ namespace PrincessStudioDefinition.Config
             UserIdValue = new BepInExConfigEntry<string>(Config.Bind(
                  "General"
                 , "UserId"
-                , ""
+                , UserIdDefault
                 , "Key for user_id. None settable."));
             ParallelDownloadLimitValue = new BepInExConfigEntry<int>(Config.Bind(
                 "General"
