@@ -22,7 +22,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J8_PanelsForEachPartyType()
+    public void PanelsForEachPartyType()
     {
         StartBattle(ePartyType.TrainingArenaQuest_S1, new long[] { Boss, 900000001 }, new[] { 100101, 105701 });
         Assert.Equal(new[] { "优衣", "可可萝(公主)" }, BuffBattleStatusX.Instance.UnitCtrls.Values.Select(u => u.Name.Text));
@@ -48,7 +48,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J8_MinionPanelsAndUnitTexts()
+    public void MinionPanelsAndUnitTexts()
     {
         Configure(battleStatus: "MinionValues = 3, 3, 7");
         var battle = StartBattle(ePartyType.ClanBattleOneWave, new long[] { Boss }, new[] { 100101 });
@@ -81,11 +81,11 @@ public class BattleTests
     }
 
     [Fact]
-    public void J8_AbnormalColorsMirrorBuffColors() =>
+    public void AbnormalColorsMirrorBuffColors() =>
         Assert.Equal(BuffColors.Select(c => System.Drawing.Color.FromArgb(c.A, c.B, c.G, c.R)), AbnormalColors);
 
     [Fact]
-    public void J9_EveryLogTypeGivesItsLine()
+    public void EveryLogTypeGivesItsLine()
     {
         var battle = StartBattle(ePartyType.ClanBattleOneWave, new long[] { Boss }, new[] { 100101 });
         var cases = new (BattleLogData, string)[]
@@ -127,7 +127,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J9_ActionStatesRecordRealChangesOnly()
+    public void ActionStatesRecordRealChangesOnly()
     {
         var battle = StartBattle(ePartyType.ClanBattleOneWave, new long[] { Boss }, new[] { 100101 });
         battle.OnReceiveLog(Entry(eBattleLogType.ChangeActionState, 10, 100101, kind: 0, value1: 1, current: 4), 10);
@@ -149,7 +149,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J10_DamageTotalsCurveAndSkillData()
+    public void DamageTotalsCurveAndSkillData()
     {
         var battle = StartBattle(ePartyType.ClanBattleOneWave, new long[] { Boss }, new[] { 100101 });
         battle.AppendStartSkill(new UnitSkillExecData { Unitid = 100101, SkillID = 1001001, StartLogicalFrameCount = 100, StartRenderFrameCount = 100 });
@@ -180,7 +180,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J11_BuffsOnAllThreePanels()
+    public void BuffsOnAllThreePanels()
     {
         Configure(battleStatus: "MinionValues = 5");
         var battle = StartBattle(ePartyType.TrainingArenaQuest_S2, new long[] { Boss }, new[] { 100101 });
@@ -209,7 +209,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J11_RecastStatusStatesAndDefence()
+    public void RecastStatusStatesAndDefence()
     {
         var battle = StartBattle(ePartyType.TrainingArenaQuest_S3, new long[] { Boss }, new[] { 100101 });
         var x = BuffBattleStatusX.Instance.UnitCtrls[100101];
@@ -254,7 +254,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J12_FinishClosesStatesLinksSkillsAndReadsTheSession()
+    public void FinishClosesStatesLinksSkillsAndReadsTheSession()
     {
         var battle = StartBattle(ePartyType.ClanBattleOneWave, new long[] { Boss }, new[] { 100101, 100201 });
         battle.OnReceiveLog(Entry(eBattleLogType.ChangeActionState, 10, 100101, kind: 0, value1: 1001001), 10);

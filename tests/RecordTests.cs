@@ -12,7 +12,7 @@ namespace Tests;
 public class RecordTests
 {
     [Fact]
-    public void J4_UnitRecordSurvivesTheProtoRoundTrip()
+    public void UnitRecordSurvivesTheProtoRoundTrip()
     {
         var info = CharacterInfo.FromUnitData(100101, 150, 5, 15, "-5432-", 140, 160);
         Assert.Equal(new long[] { 1001012, 1001003 }, info.main_skill.Select(s => s.skill_id));
@@ -35,7 +35,7 @@ public class RecordTests
     }
 
     [Fact]
-    public void J4_SkillsFollowRarityUniqueEquipmentAndLevel()
+    public void SkillsFollowRarityUniqueEquipmentAndLevel()
     {
         var five = CharacterInfo.FromUnitData(100101, 100, 5, 15, "------", 0, 0);
         Assert.Equal(1001001, five.union_burst.Single().skill_id);
@@ -60,7 +60,7 @@ public class RecordTests
     }
 
     [Fact]
-    public void J4_EnemiesExEquipmentAndLove()
+    public void EnemiesExEquipmentAndLove()
     {
         var boss = MasterDataContext.Instance.EnemyParameters.Single(e => e.EnemyId == 401011401);
         var withLogb = CharacterInfo.FromEnemyParameter(boss, true);
@@ -89,7 +89,7 @@ public class RecordTests
     }
 
     [Fact]
-    public void J5_PracticeConfigFromMasterData()
+    public void PracticeConfigFromMasterData()
     {
         var config = new ClanBattleConfig();
         Assert.Equal(1051, config.ClanBattleId);

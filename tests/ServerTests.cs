@@ -10,7 +10,7 @@ namespace Tests;
 public class ServerTests
 {
     [Fact]
-    public void J6_ServerCalls()
+    public void ServerCalls()
     {
         var session = ApiController.Session;
         session.SessionId = Guid.NewGuid().ToString("N");
@@ -40,7 +40,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J7_AutoUbListFromTheSelectedTimeline()
+    public void AutoUbListFromTheSelectedTimeline()
     {
         const string timeline = "TimeLineData = [{\"PlayerGroupData\":{\"UBExecTimeData\":[[12.3],[],[12.1],[],[],[]]}}]";
         Host.Configure(autoUb: timeline + "\nSelectedIndex = 0");

@@ -12,7 +12,7 @@ namespace Tests;
 public class StartupTests
 {
     [Fact]
-    public void J1_StartUpAnswersFromMasterDb()
+    public void StartUpAnswersFromMasterDb()
     {
         Assert.IsType<masterContextCache>(MasterDataContext.Instance);
         Assert.Equal("优衣", MasterDataContext.Instance.UnitData.Single(u => u.UnitId == 100101).UnitName);
@@ -21,7 +21,7 @@ public class StartupTests
     }
 
     [Fact]
-    public void J2_NewFileGetsDefaultsAndEditedLinesAreRead()
+    public void NewFileGetsDefaultsAndEditedLinesAreRead()
     {
         var path = Path.Combine(Host.Dir, "fresh.cfg");
         BattleConfigurations.ConfigInitialize(new BepInEx.Configuration.ConfigFile(path));
@@ -48,14 +48,14 @@ public class StartupTests
     }
 
     [Fact]
-    public void J2_AnEntryThatIsNotAnIntegerThrows()
+    public void AnEntryThatIsNotAnIntegerThrows()
     {
         Assert.ThrowsAny<FormatException>(() => Host.Configure(battleStatus: "MinionValues = 1, x"));
         Host.Configure();
     }
 
     [Fact]
-    public void J3_NamesAndTexts()
+    public void NamesAndTexts()
     {
         Host.Configure(general: "UseNickName = true");
         Assert.Equal("小优", Utils.CacheSearchName(100101));
@@ -72,7 +72,7 @@ public class StartupTests
     }
 
     [Fact]
-    public void J3_EveryFormatTakesThePlaceholdersItsCallerPasses()
+    public void EveryFormatTakesThePlaceholdersItsCallerPasses()
     {
         var source = File.ReadAllText(Path.Combine(new DirectoryInfo(AppContext.BaseDirectory).Parent!.Parent!.Parent!.Parent!.FullName, "src", "BattleData.cs"));
         var keys = System.Text.RegularExpressions.Regex.Matches(source, "\"([^\"]+)\"\\.GetLocalizedValue\\(\\)").Select(m => m.Groups[1].Value).Distinct();
@@ -100,7 +100,7 @@ public class StartupTests
     }
 
     [Fact]
-    public async Task J13_Helpers()
+    public async Task Helpers()
     {
         var file = Path.Combine(Host.Dir, "data");
         Utils.SaveDataToFile(file, new Dictionary<string, int> { ["a"] = 1 });
