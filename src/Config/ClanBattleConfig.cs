@@ -31,8 +31,8 @@ namespace PrincessStudioDefinition.Config
                 // Uses the id itself if a period exists for it. Otherwise it uses id − 12 if that
                 // exists, else id − 1. For example, with 1050 missing and 1038 present, it returns
                 // 1038.
-                int next = MasterDataContext.Instance.clanBattlePeriods.Any(x => x.ClanBattleId == ClanBattleId) ? 0 : MasterDataContext.Instance.clanBattlePeriods.Any(x => x.ClanBattleId == (ClanBattleId - 12)) ? -12 : -1;
-                return ClanBattleId + next;
+                int offset = MasterDataContext.Instance.clanBattlePeriods.Any(x => x.ClanBattleId == ClanBattleId) ? 0 : MasterDataContext.Instance.clanBattlePeriods.Any(x => x.ClanBattleId == (ClanBattleId - 12)) ? -12 : -1;
+                return ClanBattleId + offset;
             }
             // Assigned values are discarded.
             set { }
